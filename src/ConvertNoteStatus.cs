@@ -1,0 +1,13 @@
+namespace TreNotes
+{
+	/// <summary>
+	/// TnxConverter treats SameType as success.
+	/// </summary>
+	enum ConvertNoteStatus
+	{
+		Success,
+		SameType,
+		Failed,
+		InkCtrlNotAvailable
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace TreNotes.Exceptions
+{
+	/// <summary>
+	/// Exception carrying no message or data.
+	/// </summary>
+	class NewVersionRequiredException : Exception
+	{
+		public NewVersionRequiredException()
+		{
+		}
+	}
+}

@@ -1,0 +1,139 @@
+using System;
+using System.Text;
+using System.IO;
+using System.Windows.Forms;
+using TreNotes.Properties;
+using EvlavikSoftware.Backup;
+using EvlavikSoftware.Extensions;
+using EvlavikSoftware.Utilities;
+
+namespace TreNotes.TnxOperations
+{
+	class TplItem : StdItem, IComparable<TplItem>
+	{
+		public string TemplateName { get; set; }
+		public NoteTypes NoteType { get; set; }
+
+		public TplItem()
+		{
+			NoteType = NoteTypes.PlainText;
+		}
+
+		/// <summary>
+		/// Versions up to 553 store the item data before the template name and note type, while
+		/// later versions store them after. Store writes the later order.
+		/// </summary>
+		public TplItem(BinaryReader reader, int version)
+		{
+			if (version <= 553)
+			{
+				this.Restore(reader, version);
+				int BytesLength = reader.ReadInt32();
+				if (BytesLength > 0)
+				{
+					byte[] data = reader.ReadBytes(BytesLength);
+
+					// Plain-text notes are stored as UTF-16 and RTF as UTF-8. Any other note type
+					// leaves Note unset.
+					switch (NoteType)
+					{
+						case NoteTypes.PlainText:
+							this.Note = Encoding.Unicode.GetString(data);
+							break;
+						case NoteTypes.RichTextFormat:
+							this.Note = Encoding.UTF8.GetString(data);
+							break;
+					}
+				}
+			}
+			TemplateName = reader.RestoreString();
+
+			// version 1.7.0
+			short NoteTypeInt = reader.ReadInt16();
+			// Unknown codes leave NoteType as it was. Code 3, Textile, is one of these.
+			switch (NoteTypeInt)
+			{
+				case (short)0:
+					NoteType = NoteTypes.PlainText;
+					break;
+				case (short)1:
+					NoteType = NoteTypes.RichInk;
+					break;
+				case (short)2:
+					NoteType = NoteTypes.RichTextFormat;
+					break;
+			}
+
+			if (version > 553)
+			{
+				this.Restore(reader, version);
+				int BytesLength = reader.ReadInt32();
+				if (BytesLength > 0)
+				{
+					byte[] data = reader.ReadBytes(BytesLength);
+
+					switch (NoteType)
+					{
+						case NoteTypes.PlainText:
+							this.Note = Encoding.Unicode.GetString(data);
+							break;
+						case NoteTypes.RichTextFormat:
+							this.Note = Encoding.UTF8.GetString(data);
+							break;
+					}
+				}
+			}
+		}
+
+		public void Store(BinaryWriter writer, int version)
+		{
+			writer.StoreString(TemplateName);
+
+			// Writes the enum's underlying value, so Textile is stored as 3, which the reader does
+			// not map.
+			short NoteTypeInt = (short)(int)NoteType;
+			writer.Write(NoteTypeInt);
+
+			base.Store(writer, version);
+		}
+
+		/// <summary>
+		/// Copies display and task fields but leaves progress alone. An empty template note keeps
+		/// the target's existing note.
+		/// </summary>
+		public void ApplyTemplate(StdItem target)
+		{
+			target.Name = Name;
+			target.IconIndex = IconIndex;
+			target.Category = Category;
+			target.TaskTime = TaskTime;
+			target.TimeType = TimeType;
+			target.Colour = Colour;
+			target.DueDate = DueDate;
+			target.StatusType = StatusType;
+			target.Priority = Priority;
+
+			target.ShowIcon = ShowIcon;
+			target.AutoStatus = AutoStatus;
+			target.Italic = Italic;
+			target.Bold = Bold;
+			// don't try to copy progress
+
+			if (Note.Length > 0)
+			{
+				target.Note = Note;
+			}
+		}
+
+		public int CompareTo(TplItem other)
+		{
+			// Orders templates by name, and a null TemplateName throws.
+			return (this.TemplateName.CompareTo(other.TemplateName));
+		}
+
+		public override string ToString()
+		{
+			return TemplateName;
+		}
+	}
+}
