@@ -8,7 +8,7 @@ namespace TreNotes
     using System.Runtime.InteropServices;
     using System.Security.Cryptography;
     using System.Text;
-    using FannSoftware.Extensions;
+    using DordeLin.Extensions;
     using Fann.Windows.RichTextControl;
     using System.Collections.Generic;
 

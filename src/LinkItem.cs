@@ -5,7 +5,7 @@ namespace TreNotes
     using System;
     using System.IO;
     using System.Globalization;
-    using FannSoftware.Extensions;
+    using DordeLin.Extensions;
 
     /// <summary>
     /// A tree items link

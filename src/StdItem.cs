@@ -11,7 +11,7 @@ namespace TreNotes
     using System.IO;
     using System.Windows.Forms;
     using System.Drawing;
-    using FannSoftware.Extensions;
+    using DordeLin.Extensions;
     using System.Linq;
 
     #endregion

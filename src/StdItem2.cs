@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Evlavik.Utilities;
+using DordeLin.Utilities;
 using DordeLin.Extensions;
 using System.Linq;
 

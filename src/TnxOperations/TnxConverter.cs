@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Collections.Generic;
-using EvlavikSoftware.Utilities;
+using DordeLin.Utilities;
 
 
 namespace TreNotes.TnxOperations

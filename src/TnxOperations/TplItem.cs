@@ -2,10 +2,7 @@ using System;
 using System.Text;
 using System.IO;
 using System.Windows.Forms;
-using TreNotes.Properties;
-using EvlavikSoftware.Backup;
-using EvlavikSoftware.Extensions;
-using EvlavikSoftware.Utilities;
+using DordeLin.Extensions;
 
 namespace TreNotes.TnxOperations
 {
