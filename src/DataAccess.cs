@@ -24,6 +24,10 @@ namespace TreNotes{
 		public void Connect(string DbPath){
 			this.connection = new SQLiteConnection("Data Source=\"" + DbPath + "\";Foreign Keys=True");
 			this.connection.Open();
+			// The provider applies Foreign Keys only to turn them off, and Debian's libsqlite3
+			// starts with them off, so they are turned on here.
+			using(SQLiteCommand cmd = new SQLiteCommand("PRAGMA foreign_keys = ON", this.connection))
+				cmd.ExecuteNonQuery();
 		}
 
 		public void Close(){
