@@ -873,14 +873,13 @@ namespace TreNotes{
 			// The IDs are written into the SQL text as invariant-culture integers, since an IN
 			// list cannot be one parameter; TagID is a long, so only digits and a possible minus
 			// sign reach the text.
-			using(SQLiteCommand cmd = new SQLiteCommand(string.Format("SELECT 1 FROM ItemTags WHERE ItemID = @ItemID AND TagID IN ({0})", TagIDs.ToString()), this.connection)){
+			using(SQLiteCommand cmd = new SQLiteCommand(string.Format("SELECT COUNT(DISTINCT TagID) FROM ItemTags WHERE ItemID = @ItemID AND TagID IN ({0})", TagIDs.ToString()), this.connection)){
 				cmd.Parameters.AddWithValue("@ItemID", ItemID);
-				// SELECT 1 with IN returns a row when any one of the tags is present, so this is
-				// true when the item has at least one of the listed tags.
+				// The item has all the tags when as many of them match as were asked for.
 				object Res = cmd.ExecuteScalar();
 				if(Res == null || Convert.IsDBNull(Res))
 					return false;
-				return true;
+				return Convert.ToInt32(Res) == Tags.Count;
 			}
 		}
 

@@ -376,16 +376,16 @@ namespace TreNotes
         /// <returns>A value indicating if the operation was successful</returns>
         public LoadResult Load()
         {
-            // See if we are allowed to save back to this file - we may only have the right to read it, perhaps it is on a server.
-            ReadOnly = (File.GetAttributes(Filename) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly;
-            LastWriteTime = File.GetLastWriteTime(this.Filename);
-
             var result = LoadResult.Success;
 
             try
             {
                 this.linkRefs = new Dictionary<int, StdItem>();
                 this.linksToFix = new List<StdItem>();
+
+                // See if we are allowed to save back to this file - we may only have the right to read it, perhaps it is on a server.
+                ReadOnly = (File.GetAttributes(Filename) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly;
+                LastWriteTime = File.GetLastWriteTime(this.Filename);
 
                 this.ConvertCtrl = new RichTextCtrl();
 
@@ -852,6 +852,11 @@ namespace TreNotes
                             Flags |= DataFile.FlagShowDue;
                         }
 
+                        if (this.ShowNote)
+                        {
+                            Flags |= DataFile.FlagShowEdit;
+                        }
+
                         if (this.HideCompleted)
                         {
                             Flags |= DataFile.FlagHideCheck;
@@ -995,7 +1000,7 @@ namespace TreNotes
                 }
                 else
                 {
-                    var data = Encoding.Unicode.GetBytes(Item.Note);
+                    var data = (this.NoteType == NoteTypes.RichTextFormat ? Encoding.ASCII : Encoding.Unicode).GetBytes(Item.Note);
                     Writer.Write(data.Length);
                     Writer.Write(data);
                 }

@@ -823,7 +823,7 @@ namespace TreNotes
         public void DeleteItemTags(long ItemID)
         {
             Modified = true;
-            db.DeleteItemLinks(ItemID);
+            db.DeleteItemTags(ItemID);
         }
 
         /// <summary>

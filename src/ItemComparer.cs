@@ -45,8 +45,8 @@ namespace TreNotes {
                     }
                     break;
                 case SortType.DueDate:
-                    // Items with no due date are treated as the earliest possible date.
-                    result = DateTime.Compare(x.TaskDate ?? DateTime.MinValue, y.TaskDate ?? DateTime.MinValue);
+                    // Items with no due date are treated as the latest possible date, so they come last.
+                    result = DateTime.Compare(x.TaskDate ?? DateTime.MaxValue, y.TaskDate ?? DateTime.MaxValue);
                     break;
                 case SortType.CreatedDate:
                     result = DateTime.Compare(x.CreatedTime, y.CreatedTime);

@@ -67,6 +67,8 @@ namespace TreNotes.TnxOperations
 						return ConvertResult.VersionNotSupported;
 					case DataFile.LoadResult.NoteConversionRequired:
 						return ConvertResult.InkCtrlNotAvailable;
+					case DataFile.LoadResult.FileNotFound:
+						return ConvertResult.FileNotFound;
 				}
 			}
 			VersionString = DataTnx.GetVersion();
@@ -113,6 +115,7 @@ namespace TreNotes.TnxOperations
             // go through old Tnx file items and copy to new item list
             OldNewItemMap = new Dictionary<int, long>();
             ItemsToFix = new List<StdItem2>();
+            ForwardLinks = new HashSet<LinkItem2>();
 			// The maps are fields so the recursive CopyBranch can share them, and they are reset
 			// on each conversion.
 			CopyBranch(DataTnx, FileNew, DataTnx.Root, FileNew.Root);
@@ -122,9 +125,9 @@ namespace TreNotes.TnxOperations
 			foreach (var item in ItemsToFix)
 			{
 				// ToArray takes a snapshot so links can be removed from item.Links inside the
-				// loop. An item appears in ItemsToFix once per forward link, so a later pass finds
-				// those links already remapped to new IDs.
-				var LinksToFix = item.Links.Where(link => (link.Type == LinkType.Item)).ToArray();
+				// loop. Only the forward links still holding old IDs are taken, each once, since
+				// Remove answers true only the first time.
+				var LinksToFix = item.Links.Where(link => ForwardLinks.Remove(link)).ToArray();
 				foreach (var linkItem in LinksToFix)
 				{
 					if (OldNewItemMap.ContainsKey((int)linkItem.LinkedItemID.Value))	// fix to be id of new item
@@ -149,6 +152,7 @@ namespace TreNotes.TnxOperations
 
         Dictionary<int, long> OldNewItemMap;
         List<StdItem2> ItemsToFix;
+        HashSet<LinkItem2> ForwardLinks;
 
         /// <summary>
         /// Copies the children of Parent1 depth first under ParentN, filling OldNewItemMap as it
@@ -177,10 +181,10 @@ namespace TreNotes.TnxOperations
                     Item2.DurationType = Item.TimeType;
                 Item2.TextColour = Item.Colour;
                 Item2.Progress = (int)Item.Progress;
-                // The old format has no completion time, so a fully complete item gets the
-                // conversion time.
+                // A fully complete item keeps its completion time; one with none stored (files
+                // before 8.1) gets the conversion time.
                 if (Item2.Progress == 100)
-                    Item2.CompletedTime = DateTime.Now;
+                    Item2.CompletedTime = (Item.CompletedTime == DateTime.MinValue) ? DateTime.Now : Item.CompletedTime;
                 Item2.StatusType = Item.StatusType;
                 Item2.ShowIcon = Item.ShowIcon;
                 Item2.AutoUpdate = Item.AutoStatus;
@@ -232,6 +236,7 @@ namespace TreNotes.TnxOperations
                             {
                                 Link2.LinkedItemID = Link.ItemLink.FileID;
                                 ItemsToFix.Add(Item2);
+                                ForwardLinks.Add(Link2);
                             }
                             Link2.Name = Link.ItemLink.Name;
                             break;
@@ -340,6 +345,8 @@ namespace TreNotes.TnxOperations
 				Item81.CreatedTime = Item.CreatedTime;
 				Item81.DueDate = Item.TaskDate ?? DateTime.MinValue;
 				Item81.Progress = (short)Item.Progress;
+				Item81.CompletedTime = Item.CompletedTime ?? DateTime.MinValue;
+				Item81.AutoStatus = Item.AutoUpdate;
 				Item81.StatusType = Item.StatusType;
 				Item81.Priority = (short)Item.Priority;
 				Item81.ShowIcon = Item.ShowIcon;
@@ -358,7 +365,8 @@ namespace TreNotes.TnxOperations
 						LinksToFix.Add(Link81, Link.LinkedItemID.Value);
 					}
 					else
-						Link81.Link = Link.Link;
+						// the old format keeps the phone prefix that CopyBranch removes
+						Link81.Link = (Link.Type == LinkType.Phone) ? "ph:" + Link.Link : Link.Link;
 					
 					Item81.Links.Add(Link81);
 				}

@@ -92,6 +92,11 @@ namespace TreNotes.TnxOperations
 			writer.Write(NoteTypeInt);
 
 			base.Store(writer, version);
+
+			// the note, in the encoding the reader uses for the note type
+			byte[] data = (Note == null) ? new byte[0] : (NoteType == NoteTypes.RichTextFormat ? Encoding.UTF8 : Encoding.Unicode).GetBytes(Note);
+			writer.Write(data.Length);
+			writer.Write(data);
 		}
 
 		/// <summary>
@@ -116,7 +121,7 @@ namespace TreNotes.TnxOperations
 			target.Bold = Bold;
 			// don't try to copy progress
 
-			if (Note.Length > 0)
+			if (!string.IsNullOrEmpty(Note))
 			{
 				target.Note = Note;
 			}
