@@ -15,7 +15,8 @@ namespace TreNotes
 		[STAThread]
 		static int Main(string[] args)
 		{
-			if (args.Length == 0)
+			NoteTypes noteType = NoteTypes.PlainText;
+			if (args.Length == 0 || args.Length > 1 && !Enum.TryParse(args[1], out noteType))
 			{
 				Console.WriteLine("Usage: TreNotesFileConv <file> [PlainText|TextileFormat]");
 				return 1;
@@ -32,7 +33,8 @@ namespace TreNotes
 					file9.Open(file);
 				}
 				catch (Exception ex) when (ex is Exceptions.AuthenticationFailedException
-					|| ex is Exceptions.NewVersionRequiredException || ex is Exceptions.FeatureModeNotSupportedException)
+					|| ex is Exceptions.NewVersionRequiredException || ex is Exceptions.FeatureModeNotSupportedException
+					|| ex is FileNotFoundException)
 				{
 					Console.WriteLine(ex.GetType().Name.Replace("Exception", string.Empty));
 					return 1;
@@ -46,7 +48,6 @@ namespace TreNotes
 
 			TnxConverter converter = new TnxConverter();
 			converter.CheckPassword += CheckPassword;
-			NoteTypes noteType = args.Length > 1 ? (NoteTypes)Enum.Parse(typeof(NoteTypes), args[1]) : NoteTypes.PlainText;
 			string newFile;
 			TnxConverter.ConvertResult result = converter.ConvertToVersion9(file, IntPtr.Zero, noteType, out newFile);
 			if (result != TnxConverter.ConvertResult.Success)

@@ -129,6 +129,9 @@ namespace TreNotes.Tests
 			Assert.Equal((1, "InkCtrlNotAvailable"), Trimmed(Helpers.Run(null, tnx)));
 
 			Assert.Equal((1, "FileNotFound"), Trimmed(Helpers.Run(null, Path.Combine(dir, "missing.tnx"))));
+			Assert.Equal((1, "FileNotFound"), Trimmed(Helpers.Run(null, Path.Combine(dir, "missing.tndx"))));
+			Assert.False(File.Exists(Path.Combine(dir, "missing.tnx")));
+			Assert.Equal((1, "Usage: TreNotesFileConv <file> [PlainText|TextileFormat]"), Trimmed(Helpers.Run(null, tnx, "Markdown")));
 
 			string tndx = Helpers.MakeNewFile(dir);
 			using (DataFile9 file = new DataFile9())
