@@ -270,8 +270,9 @@ namespace TreNotes
                 IconIndex = DefaultIcon;
             }
 
-            Name = Reader.RestoreString();
-            if (Name == null)
+            // The field is read first, since the Name setter turns null into an empty string.
+            name = Reader.RestoreString();
+            if (name == null)
             {
                 Name = "<Blank Name>";
             }

@@ -332,6 +332,8 @@ namespace TreNotes
         /// </summary>
         public void CreateNewFile()
         {
+            // Close runs first, so an open file's connection and temp files are released.
+            Close();
             // The default file is copied as a template from the program folder. No FilePath or
             // LastWriteTime is set here; SaveAs supplies the path.
             string DefaultFile = Path.Combine(Application.StartupPath, "Default.tndx");
@@ -555,10 +557,10 @@ namespace TreNotes
             // is not held open during those steps.
             db.Close();
 
+            // update zip file
+            string tempdb = Path.Combine(Path.GetTempPath(), DbFileName);
             try
             {
-                // update zip file
-                string tempdb = Path.Combine(Path.GetTempPath(), DbFileName);
                 // The database is moved to the fixed temp name for the zip update, then moved back
                 // so DbPath points at it again for the reconnect below.
                 File.Move(DbPath, tempdb);
@@ -579,6 +581,9 @@ namespace TreNotes
             }
             finally
             {
+                // A failed zip update leaves the database at the temp name; it goes back first.
+                if (!File.Exists(DbPath))
+                    File.Move(tempdb, DbPath);
                 // reconnect db
                 db.Connect(DbPath);
             }

@@ -70,7 +70,7 @@ namespace TreNotes {
         /// Does nothing at the root; the list operations call it so that subclasses can recalculate
         /// status.
         /// </summary>
-        public void UpdateStatus() {
+        public virtual void UpdateStatus() {
 
         }
 

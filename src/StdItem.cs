@@ -221,6 +221,7 @@ namespace TreNotes
                 TimeType = this.TimeType,
                 Colour = this.Colour,
                 Progress = this.Progress,
+                CompletedTime = this.CompletedTime,
                 StatusType = this.StatusType,
                 ShowIcon = this.ShowIcon,
                 AutoStatus = this.AutoStatus,
@@ -419,7 +420,10 @@ namespace TreNotes
             }
 
             Writer.StoreString(this.TaskTime);
-            Writer.Write(this.TimeType);
+            if (Version >= 552)
+            {
+                Writer.Write(this.TimeType);
+            }
 
             if (Version <= 600)
             {

@@ -23,7 +23,7 @@ namespace TreNotes
 						zf.Password = password;
 					ZipEntry ze = zf.GetEntry(Filename);
 					byte[] buffer = new byte[4096];
-					Stream srcFile = zf.GetInputStream(ze);
+					using (Stream srcFile = zf.GetInputStream(ze))
 					using (FileStream tarFile = File.Create(DestFile))
 					{
 						StreamUtils.Copy(srcFile, tarFile, buffer);
@@ -61,7 +61,7 @@ namespace TreNotes
 						// source file info is used for date time and size
 						FileInfo fi = new FileInfo(SrcFile);
 						ZipEntry z = new ZipEntry(Filename);
-						z.DateTime = fi.LastAccessTime;
+						z.DateTime = fi.LastWriteTime;
 						z.Size = fi.Length;
 						// Password-protected entries use 256-bit AES rather than the older zip
 						// encryption.

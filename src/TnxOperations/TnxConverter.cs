@@ -218,7 +218,7 @@ namespace TreNotes.TnxOperations
                     switch (Link.Type)
                     {
                         case LinkType.Phone:
-                            // remove Tel: prefix
+                            // remove ph: prefix
                             Link2 = new LinkItem2(LinkType.Phone, Link.Link.Substring(3));
                             // name must be unique so if missing make it the link
                             if (Link.Name == null)

@@ -47,7 +47,7 @@ namespace TreNotes.TnxOperations
 
 			// version 1.7.0
 			short NoteTypeInt = reader.ReadInt16();
-			// Unknown codes leave NoteType as it was. Code 3, Textile, is one of these.
+			// Unknown codes leave NoteType as it was.
 			switch (NoteTypeInt)
 			{
 				case (short)0:
@@ -59,6 +59,9 @@ namespace TreNotes.TnxOperations
 				case (short)2:
 					NoteType = NoteTypes.RichTextFormat;
 					break;
+				case (short)3:
+					NoteType = NoteTypes.TextileFormat;
+					break;
 			}
 
 			if (version > 553)
@@ -69,9 +72,11 @@ namespace TreNotes.TnxOperations
 				{
 					byte[] data = reader.ReadBytes(BytesLength);
 
+					// Textile notes are stored as UTF-16, as Store writes them.
 					switch (NoteType)
 					{
 						case NoteTypes.PlainText:
+						case NoteTypes.TextileFormat:
 							this.Note = Encoding.Unicode.GetString(data);
 							break;
 						case NoteTypes.RichTextFormat:
@@ -86,8 +91,7 @@ namespace TreNotes.TnxOperations
 		{
 			writer.StoreString(TemplateName);
 
-			// Writes the enum's underlying value, so Textile is stored as 3, which the reader does
-			// not map.
+			// Writes the enum's underlying value, so Textile is stored as 3.
 			short NoteTypeInt = (short)(int)NoteType;
 			writer.Write(NoteTypeInt);
 

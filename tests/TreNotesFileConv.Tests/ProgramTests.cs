@@ -39,6 +39,18 @@ namespace TreNotes.Tests
 				Assert.Equal(new[] { "http://example.com/", "mailto:me@example.com", "5551234", "/home/me/doc.txt" }, a.Links.Take(4).Select(l => l.Link));
 				Assert.Equal(c.ItemID, a.Links[4].LinkedItemID);
 			}
+
+			// a 7.0 file (version 551) holds no time type
+			string tnx70 = Path.Combine(Helpers.NewFolder(), "notes70.tnx");
+			DataFile old = new DataFile(tnx70, NoteTypes.PlainText);
+			old.Root.Add(new StdItem(900, "A") { TaskTime = "3", Category = "Work" });
+			Assert.True(old.Save(551));
+			Assert.Equal(0, Helpers.Run(null, tnx70).ExitCode);
+			using (DataFile9 file = new DataFile9())
+			{
+				file.Open(Path.ChangeExtension(tnx70, ".tndx"));
+				Assert.Equal(("A", "3", "Work"), (file.Root.Single().Name, file.Root[0].TaskDuration, file.Root[0].Category.Name));
+			}
 		}
 
 		[Fact]

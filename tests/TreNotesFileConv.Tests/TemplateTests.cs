@@ -16,12 +16,14 @@ namespace TreNotes.Tests
 			ItemTemplates templates = new ItemTemplates();
 			templates.Templates.Add(new TplItem { TemplateName = "Call", Name = "Call back", Priority = 2, Note = "Ask about the order" });
 			templates.Templates.Add(new TplItem { TemplateName = "Bare", Name = "Bare item", Bold = true });
+			templates.Templates.Add(new TplItem { TemplateName = "Wiki", Name = "Wiki item", NoteType = NoteTypes.TextileFormat, Note = "h1. Heading" });
 			templates.Save(ttp);
 
 			ItemTemplates loaded = new ItemTemplates();
 			loaded.Load(ttp);
-			Assert.Equal(new[] { "Call", "Bare" }, loaded.Templates.Select(t => t.TemplateName));
+			Assert.Equal(new[] { "Call", "Bare", "Wiki" }, loaded.Templates.Select(t => t.TemplateName));
 			Assert.Equal("Ask about the order", loaded.GetTemplate(0).Note);
+			Assert.Equal((NoteTypes.TextileFormat, "h1. Heading"), (loaded.GetTemplate(2).NoteType, loaded.GetTemplate(2).Note));
 
 			StdItem target = new StdItem(900, "Old") { Note = "Kept note" };
 			loaded.GetTemplate(1).ApplyTemplate(target);
