@@ -291,7 +291,7 @@ namespace TreNotes
             // An out-of-range sort value falls back to manual sorting instead of producing an
             // undefined enum value.
             if ((SortTypeInt < 0) ||
-                (SortTypeInt > 15))
+                (SortTypeInt > (int)SortType.Manual))
             {
                 SortTypeInt = (int)SortType.Manual;
             }

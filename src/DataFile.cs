@@ -343,7 +343,7 @@ namespace TreNotes
         {
             switch (FileVersion)
             {
-                case 610:
+                case DataVersion:
                     return "8.1";
                 case 555:
                 case 600:

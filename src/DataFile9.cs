@@ -457,7 +457,7 @@ namespace TreNotes
             this.Root = db.LoadMetaData(this);
 
             // A file with a version above 701 is refused before anything else is loaded from it.
-            if (this.db.Version > 701)
+            if (this.db.Version > DataAccess.DbVersion)
                 throw new TreNotes.Exceptions.NewVersionRequiredException();
 
             if (this.NoteType == NoteTypes.RichTextFormat)

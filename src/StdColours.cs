@@ -50,7 +50,7 @@ namespace TreNotes
         /// <summary>
         /// Opaque black, the same value as ColourAuto, so new items show in the automatic colour.
         /// </summary>
-        public static readonly System.Drawing.Color DefaultColour = Color.FromArgb(unchecked((int)0xFF000000));
+        public static readonly System.Drawing.Color DefaultColour = Color.FromArgb(ColourAuto);
         /// <summary>
         /// ColourAny and ColourAuto differ only in the lowest bit and are distinct from every entry
         /// except black.

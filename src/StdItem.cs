@@ -169,7 +169,7 @@ namespace TreNotes
         /// Constructor
         /// </summary>
         public StdItem()
-            : base(826, string.Empty)
+            : base(DefaultIcon, string.Empty)
         {
             this.Category = null;
             this.TaskTime = null;
@@ -342,7 +342,7 @@ namespace TreNotes
 
                 if (colnum == 0)
                 {
-                    this.Colour = Color.FromArgb(unchecked((int)0xFF000000));
+                    this.Colour = Color.FromArgb(StdColours.ColourAuto);
                 }
                 else
                 {

@@ -191,7 +191,7 @@ namespace TreNotes
             CreatedTime = HiResDateTime.UtcNow.ToLocalTime();
             ShowIcon = true;
             Priority = 10;
-            IconIndex = 826;
+            IconIndex = ItemIcons.DefaultIcon;
             Name = string.Empty;
             TextColour = StdColours.DefaultColour;
             StatusType = StatusDisplayType.CheckBox;

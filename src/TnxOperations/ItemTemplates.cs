@@ -64,7 +64,7 @@ namespace TreNotes.TnxOperations
 			{
 				// Version 610 is newer than 553, so TplItem reads these records with the name and
 				// note type before the item data.
-				int version = 610;  // store version
+				int version = DataFile.DataVersion;  // store version
 
 				// write the file header
 				writer.Write(version);

@@ -314,7 +314,7 @@ namespace TreNotes.TnxOperations
 			}
 
 			// The file is written as version 610.
-			FileVer81.Save(610);
+			FileVer81.Save(DataFile.DataVersion);
 		}
 
 		Dictionary<LinkItem, long> LinksToFix;
@@ -329,9 +329,9 @@ namespace TreNotes.TnxOperations
 				// limit icons - applicable since data files could have been set up by user externally
 				short IconNo = (short)Item.IconIndex;
 				// Icon indexes above 1052 are out of range for the old format and are replaced
-				// with icon 826.
+				// with the default icon.
 				if (IconNo > 1052)
-					IconNo = 826;
+					IconNo = BasicItem.DefaultIcon;
 				StdItem Item81 = new StdItem(IconNo, Item.Name);
 				NewOldItemMap.Add(Item.ItemID, Item81);
 
