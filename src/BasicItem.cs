@@ -329,7 +329,7 @@ namespace TreNotes
             {
                 Flags |= (int)ItemFlags.FlagSortAsc;
             }
-            Writer.Write((int)Flags);
+            Writer.Write(Flags);
             // The enum is narrowed to int16 to match the field width that Restore reads.
             Writer.Write((short)ChildrenSort);
 

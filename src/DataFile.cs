@@ -617,8 +617,6 @@ namespace TreNotes
             BasicItem Last = Parent;
             int LinkCount = 0;
 
-            var StartTime = DateTime.Now;
-
             byte[] tmp;
 
             int CmpLen;

@@ -38,8 +38,7 @@ namespace TreNotes {
 
         public object Clone() {
             // A shallow copy is enough because both fields are value types or immutable strings.
-            ItemTag Cloned = (ItemTag)this.MemberwiseClone();
-            return Cloned;
+            return this.MemberwiseClone();
         }
 
         // The fixed ItemTag indicating no tag is required

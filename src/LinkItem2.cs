@@ -37,8 +37,8 @@ namespace TreNotes
             else {
                 // Any "://" scheme counts as a URL, so this check comes before the phone and email
                 // checks.
-                bool Url = (link.IndexOf("://") == -1 ? false : true);
-                bool Email = (link.IndexOf("mailto:") == -1 ? false : true);
+                bool Url = link.IndexOf("://") != -1;
+                bool Email = link.IndexOf("mailto:") != -1;
 
                 // "ph:" anywhere in the text gives a phone link only when the text is not a URL.
                 if ((!Url) && (link.IndexOf("ph:") != -1)) {

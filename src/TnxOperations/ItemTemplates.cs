@@ -48,8 +48,7 @@ namespace TreNotes.TnxOperations
 					this.Templates = new List<TplItem>(TemplateCount);
 					for (int i = 0; i < TemplateCount; ++i)
 					{
-						TplItem Template = new TplItem(reader, version);
-						Templates.Add(Template);
+						Templates.Add(new TplItem(reader, version));
 					}
 				}
 			}
@@ -69,8 +68,7 @@ namespace TreNotes.TnxOperations
 				// write the file header
 				writer.Write(version);
 
-				int TemplateCount = Templates.Count;
-				writer.Write(TemplateCount);
+				writer.Write(Templates.Count);
 				foreach (TplItem Template in Templates)
 				{
 					Template.Store(writer, version);

@@ -180,7 +180,7 @@ namespace TreNotes.TnxOperations
                 else
                     Item2.DurationType = Item.TimeType;
                 Item2.TextColour = Item.Colour;
-                Item2.Progress = (int)Item.Progress;
+                Item2.Progress = Item.Progress;
                 // A fully complete item keeps its completion time; one with none stored (files
                 // before 8.1) gets the conversion time.
                 if (Item2.Progress == 100)
@@ -194,7 +194,7 @@ namespace TreNotes.TnxOperations
                 if (Item.Category != null)
                     Item2.Category = FileNew.AddCategory(Item.Category, null);  // old-style categories don't have colours
 
-                Item2.Priority = (int)Item.Priority;
+                Item2.Priority = Item.Priority;
                 if (Item.ReminderTime == DateTime.MinValue)
                     Item2.ReminderDate = null;
                 else

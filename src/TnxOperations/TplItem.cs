@@ -50,16 +50,16 @@ namespace TreNotes.TnxOperations
 			// Unknown codes leave NoteType as it was.
 			switch (NoteTypeInt)
 			{
-				case (short)0:
+				case 0:
 					NoteType = NoteTypes.PlainText;
 					break;
-				case (short)1:
+				case 1:
 					NoteType = NoteTypes.RichInk;
 					break;
-				case (short)2:
+				case 2:
 					NoteType = NoteTypes.RichTextFormat;
 					break;
-				case (short)3:
+				case 3:
 					NoteType = NoteTypes.TextileFormat;
 					break;
 			}
@@ -92,8 +92,7 @@ namespace TreNotes.TnxOperations
 			writer.StoreString(TemplateName);
 
 			// Writes the enum's underlying value, so Textile is stored as 3.
-			short NoteTypeInt = (short)(int)NoteType;
-			writer.Write(NoteTypeInt);
+			writer.Write((short)NoteType);
 
 			base.Store(writer, version);
 
