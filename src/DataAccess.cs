@@ -248,17 +248,17 @@ namespace TreNotes{
 
 		// Load the row ID and level of each of the items from the database
 		public void LoadLevels(RootItem Root, System.Collections.Generic.Dictionary<long, StdItem2> IdToItemMap){
-			const string Sql1 = "SELECT Levels.Level AS Level, Items.ItemID AS ItemID, Items.Name AS Name, Items.Priority AS Priority, Items.Icon AS Icon, Items.Colour AS Colour, Items.Bold AS Bold, Items.Italic AS Italic, Items.ShowIcon AS ShowIcon, Items.StatusType AS StatusType, Items.AutoUpdate AS AutoUpdate, Items.Progress AS Progress, Items.TaskDate AS TaskDate, Items.TaskDuration AS TaskDuration, Items.DurationType AS DurationType, Items.ReminderDate AS ReminderDate, Items.Expanded AS Expanded, Items.ChildrenSort AS ChildrenSort, Items.SortAscending AS SortAscending, Items.CreatedTime AS CreatedTime, Items.CompletedTime AS CompletedTime, Items.Note AS Note, Items.CategoryID AS CategoryID, Categories.Name AS CategoryName FROM Items INNER JOIN Levels ON Levels.ItemID = Items.ItemID LEFT JOIN Categories ON Items.CategoryID = Categories.CategoryID";
+			const string SqlWithoutListOrder = "SELECT Levels.Level AS Level, Items.ItemID AS ItemID, Items.Name AS Name, Items.Priority AS Priority, Items.Icon AS Icon, Items.Colour AS Colour, Items.Bold AS Bold, Items.Italic AS Italic, Items.ShowIcon AS ShowIcon, Items.StatusType AS StatusType, Items.AutoUpdate AS AutoUpdate, Items.Progress AS Progress, Items.TaskDate AS TaskDate, Items.TaskDuration AS TaskDuration, Items.DurationType AS DurationType, Items.ReminderDate AS ReminderDate, Items.Expanded AS Expanded, Items.ChildrenSort AS ChildrenSort, Items.SortAscending AS SortAscending, Items.CreatedTime AS CreatedTime, Items.CompletedTime AS CompletedTime, Items.Note AS Note, Items.CategoryID AS CategoryID, Categories.Name AS CategoryName FROM Items INNER JOIN Levels ON Levels.ItemID = Items.ItemID LEFT JOIN Categories ON Items.CategoryID = Categories.CategoryID";
 			const string Sql = "SELECT Levels.Level AS Level, Items.ItemID AS ItemID, Items.Name AS Name, Items.Priority AS Priority, Items.Icon AS Icon, Items.Colour AS Colour, Items.Bold AS Bold, Items.Italic AS Italic, Items.ShowIcon AS ShowIcon, Items.StatusType AS StatusType, Items.AutoUpdate AS AutoUpdate, Items.Progress AS Progress, Items.TaskDate AS TaskDate, Items.TaskDuration AS TaskDuration, Items.DurationType AS DurationType, Items.ReminderDate AS ReminderDate, Items.Expanded AS Expanded, Items.ChildrenSort AS ChildrenSort, Items.SortAscending AS SortAscending, Items.CreatedTime AS CreatedTime, Items.CompletedTime AS CompletedTime, Items.Note AS Note, Items.CategoryID AS CategoryID, Categories.Name AS CategoryName FROM Items INNER JOIN Levels ON Levels.ItemID = Items.ItemID LEFT JOIN Categories ON Items.CategoryID = Categories.CategoryID ORDER BY Levels.ListOrder";
 			StdItem2 ItemToAdd = null;   // The item currently being added to
 			IItem ItemToAddTo;        // The parent of the item being added to
 			IItem CurrentParent = Root;
 			int CurrentLevel = 1;     // Level of the first child of the root
 
-			// Files at version 700 have no Levels.ListOrder column yet, so Sql1 omits the ORDER BY
-			// and rows come back in the database's natural order; every later version sorts by
-			// ListOrder. Picking by Version means LoadMetaData must already have run.
-			using(SQLiteCommand cmd = new SQLiteCommand(this.Version == 700 ? Sql1 : Sql, this.connection)){
+			// Files at version 700 have no Levels.ListOrder column yet, so SqlWithoutListOrder omits the
+			// ORDER BY and rows come back in the database's natural order; every later version sorts
+			// by ListOrder. Picking by Version means LoadMetaData must already have run.
+			using(SQLiteCommand cmd = new SQLiteCommand(this.Version == 700 ? SqlWithoutListOrder : Sql, this.connection)){
 				using(SQLiteDataReader Reader = cmd.ExecuteReader()){
 					try{
 						while(Reader.Read()){

@@ -461,7 +461,7 @@ namespace TreNotes
         {
             int BmpFlags;
             short ViewMode;
-            int X2;
+            int SelectionID;
 
             // First value is the password (if there is one)
             if (Version <= 501)
@@ -579,7 +579,7 @@ namespace TreNotes
             this.HideProgressBar = (flags & DataFile.FlagHidePrg) == DataFile.FlagHidePrg;
 
             // Final state values
-            X2 = Reader.ReadInt32();
+            SelectionID = Reader.ReadInt32();
 
             // Create the main BasicItem and Load the tree entries
             this.Root = new BasicItem(Reader, Version);
@@ -591,9 +591,9 @@ namespace TreNotes
             this.RestoreLinks();
 
             // Restore selection
-            if (X2 > 0)
+            if (SelectionID > 0)
             {
-                this.Selection = this.linkRefs[X2];
+                this.Selection = this.linkRefs[SelectionID];
             }
             else
             {
@@ -617,9 +617,9 @@ namespace TreNotes
             BasicItem Last = Parent;
             int LinkCount = 0;
 
-            byte[] tmp;
+            byte[] NoteBytes;
 
-            int CmpLen;
+            int NoteLength;
             int lvl;
             int id;
             bool item_to_item;
@@ -640,24 +640,24 @@ namespace TreNotes
                     Current = new StdItem(Reader, Version);
 
                     // Read Node Note
-                    CmpLen = Reader.ReadInt32();
-                    if (CmpLen > 0)
+                    NoteLength = Reader.ReadInt32();
+                    if (NoteLength > 0)
                     {
-                        string Temp = null;
+                        string NoteText = null;
 
-                        tmp = Reader.ReadBytes(CmpLen);
+                        NoteBytes = Reader.ReadBytes(NoteLength);
 
                         switch (NoteType)
                         {
                             case NoteTypes.PlainText:
-                                Temp = Encoding.Unicode.GetString(tmp);
+                                NoteText = Encoding.Unicode.GetString(NoteBytes);
                                 break;
                             case NoteTypes.RichTextFormat:
-                                Temp = Encoding.ASCII.GetString(tmp);
+                                NoteText = Encoding.ASCII.GetString(NoteBytes);
                                 break;
                         }
 
-                        Current.Note = Temp;
+                        Current.Note = NoteText;
                     }
 
                     Current.FileID = id;

@@ -155,13 +155,13 @@ namespace TreNotes.TnxOperations
         HashSet<LinkItem2> ForwardLinks;
 
         /// <summary>
-        /// Copies the children of Parent1 depth first under ParentN, filling OldNewItemMap as it
+        /// Copies the children of ParentTnx depth first under ParentNew, filling OldNewItemMap as it
         /// goes.
         /// </summary>
-        private void CopyBranch(DataFile TnxData, DataFile9 FileNew, BasicItem Parent1, IItem ParentN)
+        private void CopyBranch(DataFile TnxData, DataFile9 FileNew, BasicItem ParentTnx, IItem ParentNew)
         {
             // iterate through the child items
-            foreach (StdItem Item in Parent1.GetChildren())
+            foreach (StdItem Item in ParentTnx.GetChildren())
             {
                 StdItem2 Item2 = new StdItem2();
                 Item2.Name = Item.Name;
@@ -205,7 +205,7 @@ namespace TreNotes.TnxOperations
 
                 // add item to the end
                 FileNew.AddItem(Item2);
-                ParentN.Add(Item2);
+                ParentNew.Add(Item2);
 
                 // create mapping between old and new item id's
                 OldNewItemMap[Item.FileID] = Item2.ItemID;
