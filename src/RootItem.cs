@@ -108,7 +108,7 @@ namespace TreNotes {
             item.Parent = this;
             item.Level = this.Level + 1;
             this.SubItems.Insert(index, item);
-            // Now update the status missing item
+            // Now update the status
             this.UpdateStatus();
         }
 
@@ -116,7 +116,7 @@ namespace TreNotes {
             // Detaches the child before removing it; a bad index throws here with nothing changed.
             this.SubItems[index].Parent = null;
             this.SubItems.RemoveAt(index);
-            // Now update the status missing item
+            // Now update the status
             this.UpdateStatus();
         }
 
@@ -139,7 +139,7 @@ namespace TreNotes {
             item.Parent = this;
             item.Level = this.Level + 1;
             this.SubItems.Add(item);
-            // Now update the status missing item
+            // Now update the status
             this.UpdateStatus();
         }
 
@@ -169,7 +169,7 @@ namespace TreNotes {
             item.Parent = null;
             bool result = this.SubItems.Remove(item);
 
-            // Now update the status missing item
+            // Now update the status
             this.UpdateStatus();
 
             return result;
